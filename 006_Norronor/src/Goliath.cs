@@ -132,8 +132,8 @@ namespace Norronor
 			events = new List<Event>();
 
 			savePath = Path.Combine( UnityEngine.Application.persistentDataPath, "Goliath.data" );
-			// The API key becomes the first label of the server host name.
-			uri = "https://" + apiKey + ".goliath.example";
+			// GOLIATH_SERVER_URL, if set, wins; otherwise the API key is the first host label.
+			uri = Environment.GetEnvironmentVariable( "GOLIATH_SERVER_URL" ) ?? "https://" + apiKey + ".goliath.example";
 
 			TimerCallback callback = new TimerCallback( TimerExpired );
 			// The timer is created disarmed; Start arms it.

@@ -403,7 +403,7 @@ namespace Norronor
 
 				/* Disposed when the request completes, disposing earlier cancels the request. */
 				HttpClient http = new HttpClient();
-				String uri = "https://ip2c.example/";
+				String uri = Environment.GetEnvironmentVariable( "GOLIATH_COUNTRY_URL" ) ?? "https://ip2c.example/";
 
 				// The continuation runs on a thread-pool thread; if the request failed,
 				// task.Result throws and the catch reports null.

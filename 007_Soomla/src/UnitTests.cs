@@ -1,7 +1,7 @@
 using UnityEngine;
 using Norronor;
 using Norronor.GoliathCustom;
-using Norronor.GoliathEvents;
+using static Norronor.GoliathEvents;
 using System;
 using Logger = Norronor.Logger;
 

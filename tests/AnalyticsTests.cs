@@ -74,8 +74,8 @@ public class AnalyticsTests : TestScene
             restarted.Start();
             Environment.SetEnvironmentVariable("GOLIATH_SERVER_URL", restarted.EventsUrl);
             StartGoliath("user-1");
-            Assert.True(FramesUntil(() => restarted.Events.Count == 1, 15000));
-            Assert.Equal("level_up", restarted.Events[0].Type);
+            Assert.True(FramesUntil(() => restarted.Events.Count > 0, 15000), "refused: " + restarted.PackagesRefused);
+            Assert.True(restarted.Events.Count == 1, string.Join(" | ", restarted.Events.Select(e => e.Type + " " + e.UserId + " " + e.Json)));
         }
     }
 

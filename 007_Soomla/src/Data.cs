@@ -1433,11 +1433,8 @@ public class Data
 			Debug.Log("prizesDefault: " + prizesDefault);
 			for(int i = 0; i < prizesDefault.Length; i++)
 			{
-				// The digits come from GameState.Instance.prizesOrder, not from the shuffled
-				// prizesDefault; the shuffle only fixes how many digits are tried (three). Each
-				// digit is parsed as a location id, so prizesOrder needs at least three digits,
-				// each naming an existing location, or Substring or GetLocation fails.
-				int prize = int.Parse(("" + GameState.Instance.prizesOrder).Substring(i,1));
+				// Each digit of the shuffled prizesDefault is parsed as a location id.
+				int prize = int.Parse(prizesDefault.Substring(i,1));
 				Debug.Log(GameState.Instance.data.GetLocation(prize).name + " is unlocked:" + GameState.Instance.data.GetLocation(prize).unlocked.ToString());
 				if(!GameState.Instance.data.GetLocation(prize).unlocked)
 				{

@@ -119,8 +119,8 @@ public class GameUI : MonoBehaviour {
   /// </summary>
   public void ChangeState(gameState _state)
   {
-    // Nil is ignored entirely, so neither the screen nor the music changes.
-    if(_state != gameState.Nil)
+    // None is ignored entirely, so neither the screen nor the music changes.
+    if(_state != gameState.None)
     {
       // Started before the music logic, but the coroutine's switching runs synchronously up to its
       // first yield, so the screens change before the music calls below.
@@ -159,9 +159,9 @@ public class GameUI : MonoBehaviour {
     Debug.Log("ChangeState :" + _state + " from " + GameState.currentGameState);
     // Each branch is keyed on the current state; a target not listed for it falls through with no
     // screen change, so only the pairs written here are legal moves.
-    if(GameState.currentGameState == gameState.Nil)
+    if(GameState.currentGameState == gameState.None)
     {
-      // From Nil only MainMenu is accepted, which is the first screen after the loading screen.
+      // From None only MainMenu is accepted, which is the first screen after the loading screen.
       if(_state == gameState.MainMenu)
       {
         MainMenu(true);
@@ -927,7 +927,7 @@ public class GameUI : MonoBehaviour {
   }
 
   /// <summary>
-  /// This and the finished variant play the same clip and show the same notification panel.
+  /// This and the finished variant show the same notification panel, each with its own clip.
   /// </summary>
   public void ShowPerformanceBoostNotification()
   {
@@ -938,7 +938,7 @@ public class GameUI : MonoBehaviour {
 
   public void ShowPerformanceBoostFinishedNotification()
   {
-    SoundManager.Instance.PlayClipAtPoint(SoundManager.Instance.sfx_statBoost_engaged, transform.position, pitchVariance.None);
+    SoundManager.Instance.PlayClipAtPoint(SoundManager.Instance.sfx_statBoost_ended, transform.position, pitchVariance.None);
     
     UIBoostNotification.GetComponent<UINotification>().Show();
   }

@@ -97,7 +97,7 @@ public class SoundManager : MonoBehaviour {
 		return PlayClipAtPoint(_clip[rand], _position, _pitch, _volume);
 	}
 
-	public AudioSource PlayClipAtPoint (AudioClip _clip, Vector3 _position, pitchVariance _pitchVariance, float _volume){
+	public AudioSource PlayClipAtPoint (AudioClip _clip, Vector3 _position, pitchVariance _pitchVariance, float _volume = 1f){
 		switch(_pitchVariance){
 			case pitchVariance.None:    return PlayClipAtPoint(_clip, _position, 1f, _volume);
 			// Pitch is spread evenly around 1: Mild is ±10%, Medium ±20%, Strong ±30%.

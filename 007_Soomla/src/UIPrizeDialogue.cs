@@ -100,7 +100,7 @@ public class UIPrizeDialogue : MonoBehaviour
 		}
 		else
 		{
-			if (_prizeType == prizeType.Board)
+			if (_prizeType == prizeType.Skateboard)
 			{
 				Data.Board board = GameState.Instance.data.GetBoard(_prizeId);
 				prizeName=board.name;
@@ -293,7 +293,7 @@ public class UIPrizeDialogue : MonoBehaviour
 			characterId=-1;
 			if (GameState.Instance.spinCount>0)
 			{
-				if (_prizeType==prizeType.Board && !_isNew)
+				if (_prizeType==prizeType.Skateboard && !_isNew)
 				{
 					Data.Board board = GameState.Instance.data.GetBoard(_prizeId);
 					boardId = board.id;
@@ -477,7 +477,7 @@ public class UIPrizeDialogue : MonoBehaviour
             GameState.Instance.gameUI.ChangeState(gameState.MainMenu);
 			return;
 		}
-		else if (currentPrizeType == prizeType.Board)
+		else if (currentPrizeType == prizeType.Skateboard)
 		{
             Data.Board board = GameState.Instance.data.GetBoard(currentPrizeId);
             GameState.Instance.data.selectedBoardId=board.id;

@@ -29,7 +29,8 @@ namespace Stubs
         /// <summary>Errors and exceptions logged since the last Reset, as the console shows them.</summary>
         public static readonly List<string> Errors = new List<string>();
 
-        /// <summary>Lengths of serialized arrays in the blank scene, keyed "Type.field".</summary>
+        /// <summary>Lengths of serialized arrays of objects in the blank scene, keyed "Type.field"
+        /// (one entry when not given).</summary>
         public static readonly Dictionary<string, int> ArraySizes = new Dictionary<string, int>();
 
         /// <summary>Called on Reset, so the stand-ins' own statics start clean.</summary>
@@ -181,6 +182,15 @@ namespace Stubs
             return objects.Where(go => !go.asset && !go.destroyed).ToList();
         }
 
+        /// <summary>Every component of the type in the scene, active or not, in creation order.</summary>
+        public static List<Component> Components(Type type)
+        {
+            List<Component> found = new List<Component>();
+            foreach (GameObject go in SceneObjects())
+                found.AddRange(go.components.Where(c => type.IsInstanceOfType(c) && !c.destroyed));
+            return found;
+        }
+
         internal static IEnumerable<Object> FindAll(Type type)
         {
             foreach (GameObject go in SceneObjects())
@@ -282,7 +292,8 @@ namespace Stubs
             {
                 Type element = type.GetElementType();
                 int size;
-                ArraySizes.TryGetValue(key, out size);
+                if (!ArraySizes.TryGetValue(key, out size))
+                    size = 1;
                 Array array = Array.CreateInstance(element, typeof(Object).IsAssignableFrom(element) && placeholders ? size : 0);
                 for (int i = 0; i < array.Length; i++)
                     array.SetValue(BlankValue(element, key + "[]", name + i, parent, true), i);
@@ -400,6 +411,13 @@ namespace Stubs
             return c;
         }
 
+        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
+        {
+            foreach (Coroutine c in coroutines)
+                if (c.owner == owner && c.routine == routine)
+                    c.done = true;
+        }
+
         internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine c in coroutines)
@@ -450,7 +468,7 @@ namespace Stubs
 
         /// <summary>Instantiate: a copy of the object and its children, references inside the copied
         /// hierarchy pointing at the copies, as the engine does.</summary>
-        internal static Object Clone(Object original, Transform parent, bool deferActivation = false)
+        internal static Object Clone(Object original, Transform parent, bool deferActivation = false, bool worldPositionStays = false)
         {
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
             if (source == null)
@@ -471,7 +489,7 @@ namespace Stubs
                     if (copy is Component)
                         Remap(copy, map);
                 if (parent != null)
-                    root.transform.SetParent(parent, false);
+                    root.transform.SetParent(parent, worldPositionStays);
             }
             finally
             {

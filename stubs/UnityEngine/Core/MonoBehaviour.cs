@@ -28,6 +28,8 @@ namespace UnityEngine
                 routine.Stop();
         }
 
+        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutine(this, routine); }
+
         public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 
         public static void print(object message) { Debug.Log(message); }
@@ -38,6 +40,7 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
+        internal readonly IEnumerator routine;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
         internal int resumeFrame;
@@ -47,6 +50,7 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
+            this.routine = routine;
             stack.Push(routine);
         }
 

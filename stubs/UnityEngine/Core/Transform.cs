@@ -98,6 +98,10 @@ namespace UnityEngine
             return parentTransform == null ? local : parentTransform.TransformPoint(local);
         }
 
+        public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
+
+        public Matrix4x4 worldToLocalMatrix { get { return Matrix4x4.WorldToLocal(this); } }
+
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 inParent = parentTransform == null ? p : parentTransform.InverseTransformPoint(p);

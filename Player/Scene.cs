@@ -123,8 +123,10 @@ public static class Scene
     {
         foreach (string deck in new[] { "Home", "Map", "Characters", "Boards", "Trick" })
             Engine.ArraySizes["UIDeck.image" + deck + "Sprites"] = 2;
-        Engine.ArraySizes["UIGame.trickButtons"] = 9;
-        Engine.ArraySizes["UIGame.trickScores"] = 9;
+        Engine.ArraySizes["UIGame.trickButtons"] = 8;
+        Engine.ArraySizes["UIGame.trickScores"] = 8;
+        Engine.ArraySizes["UIGame.trickNames"] = 12;
+        Engine.ArraySizes["UITrick.trickOffsets"] = 8;
         Engine.ArraySizes["UIGame.tutorialSteps"] = 5;
         Engine.ArraySizes["UIGameOver.buttons"] = 5;
         Engine.ArraySizes["UIStore.priceText"] = 8;

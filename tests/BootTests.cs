@@ -1,12 +1,22 @@
-using System.IO;
 using System.Linq;
 using Stubs;
 using UnityEngine;
 using Xunit;
 
-public class BootTests : TestScene
+/// <summary>Tests that start the game the way the Player does.</summary>
+public abstract class SceneTest : TestScene
 {
-    public BootTests() { Scene.StartServices(); }
+    protected SceneTest() { Scene.StartServices(); }
+
+    /// <summary>Loads the scene and waits until the analytics session of this launch has started.</summary>
+    protected static void Boot()
+    {
+        int started = Scene.Server.Events.Count(e => e.Type == "init");
+        Scene.Load();
+        Assert.True(FramesUntil(() => Scene.Server.Events.Count(e => e.Type == "init") > started));
+    }
+
+    protected static GameUI UI { get { return GameState.Instance.gameUI; } }
 
     public override void Dispose()
     {
@@ -14,24 +24,19 @@ public class BootTests : TestScene
         Scene.StopServices();
         base.Dispose();
     }
+}
 
-    /// <summary>Loads the scene and waits until the analytics session of this launch has started.</summary>
-    static void Boot()
-    {
-        int started = Scene.Server.Events.Count(e => e.Type == "init");
-        Scene.Load();
-        Assert.True(FramesUntil(() => Scene.Server.Events.Count(e => e.Type == "init") > started));
-    }
-
+public class BootTests : SceneTest
+{
     [Fact]
     public void TheSceneBootsToTheMainMenuWithTheLoadingScreenHidden()
     {
         Boot();
 
         Assert.Equal(gameState.MainMenu, GameState.currentGameState);
-        Assert.False(GameState.Instance.gameUI.UILoadingScreen.activeSelf);
-        Assert.True(GameState.Instance.gameUI.UIMainMenu.activeSelf);
-        Assert.True(GameState.Instance.gameUI.UICurrency.activeSelf);
+        Assert.False(UI.UILoadingScreen.activeSelf);
+        Assert.True(UI.UIMainMenu.activeSelf);
+        Assert.True(UI.UICurrency.activeSelf);
         Assert.NotNull(GameState.Instance.environment);
         Assert.NotNull(GameState.Instance.board.ramp);
         Assert.Empty(Engine.Errors);
@@ -53,5 +58,64 @@ public class BootTests : TestScene
         Assert.Equal(1234, GameState.Instance.coinsCount);
         Assert.Equal(777, GameState.Instance.data.GetLocation(0).highscore);
         Assert.Equal(music, GameState.Instance.musicOn);
+    }
+}
+
+public class NavigationTests : SceneTest
+{
+    [Fact]
+    public void OnlyTheAllowedMovesHappenAndBackReturnsToThePreviousScreen()
+    {
+        Boot();
+        UI.ChangeState(gameState.Other);
+        Assert.Equal(gameState.MainMenu, GameState.currentGameState);
+
+        UI.ChangeState(gameState.Settings);
+        Assert.True(UI.UISettings.activeSelf);
+        Assert.False(UI.UIMainMenu.activeSelf);
+        Assert.False(UI.UICurrency.activeSelf);
+        Assert.False(UI.UIDeck.activeSelf);
+
+        UI.ChangeState(gameState.Store);
+        UI.UIStore.GetComponent<UIStore>().ButtonBack();
+        Assert.Equal(gameState.Settings, GameState.currentGameState);
+
+        UI.ChangeState(gameState.Other);
+        UI.UIOther.GetComponent<UIOther>().ButtonBack();
+        Assert.Equal(gameState.Settings, GameState.currentGameState);
+        Assert.False(UI.UIOther.activeSelf);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void ScreensDuringARunKeepTheMusicLowAndTheMenusPlayItFull()
+    {
+        Boot();
+        AudioSource music = GameState.Instance.GetComponent<AudioSource>();
+        Engine.Step(120);
+        Assert.Equal(1f, music.volume, 2);
+
+        UI.ChangeState(gameState.Vending);
+        Engine.Step(120);
+        Assert.Equal(0.25f, music.volume, 2);
+        Assert.True(UI.UICurrency.activeSelf);
+    }
+
+    [Fact]
+    public void ANotificationShowsItsTextForAFewSecondsAndTheCurrencyBarShowsTheCounts()
+    {
+        Boot();
+        UI.ShowTrainingFinishedNotification("style complete", "MARK");
+        Assert.True(UI.UITrainingNotification.activeSelf);
+        Assert.Equal("MARK style training complete", UI.trainingNotificationText.text);
+        Engine.Step(60 * 4);
+        Assert.False(UI.UITrainingNotification.activeSelf);
+
+        GameState.Instance.coinsCount = 55;
+        GameState.Instance.goldCount = 7;
+        UICurrency currency = UI.UICurrency.GetComponent<UICurrency>();
+        currency.Refresh();
+        Assert.Equal("55", currency.coinsText.text);
+        Assert.Equal("7", currency.gemsText.text);
     }
 }

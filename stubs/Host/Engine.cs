@@ -29,8 +29,8 @@ namespace Stubs
         /// <summary>Errors and exceptions logged since the last Reset, as the console shows them.</summary>
         public static readonly List<string> Errors = new List<string>();
 
-        /// <summary>Lengths of serialized arrays of objects in the blank scene, keyed "Type.field"
-        /// (one entry when not given).</summary>
+        /// <summary>Lengths of serialized arrays in the blank scene, keyed "Type.field" (when not
+        /// given: one blank entry in an array of objects, none in other arrays).</summary>
         public static readonly Dictionary<string, int> ArraySizes = new Dictionary<string, int>();
 
         /// <summary>Called on Reset, so the stand-ins' own statics start clean.</summary>
@@ -224,6 +224,8 @@ namespace Stubs
         /// <summary>A component the missing art carried: added with its own references filled.</summary>
         internal static Component AddBlankComponent(GameObject go, Type type)
         {
+            if (type == typeof(UnityEngine.UI.Graphic))
+                type = typeof(UnityEngine.UI.Image);
             if (type.IsAbstract || type.IsInterface || !typeof(Component).IsAssignableFrom(type))
                 return null;
             bool wasLoading = loading;
@@ -291,10 +293,11 @@ namespace Stubs
             if (type.IsArray)
             {
                 Type element = type.GetElementType();
+                bool objects = typeof(Object).IsAssignableFrom(element);
                 int size;
                 if (!ArraySizes.TryGetValue(key, out size))
-                    size = 1;
-                Array array = Array.CreateInstance(element, typeof(Object).IsAssignableFrom(element) && placeholders ? size : 0);
+                    size = objects ? 1 : 0;
+                Array array = Array.CreateInstance(element, !objects || placeholders ? size : 0);
                 for (int i = 0; i < array.Length; i++)
                     array.SetValue(BlankValue(element, key + "[]", name + i, parent, true), i);
                 return array;

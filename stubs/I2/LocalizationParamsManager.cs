@@ -26,12 +26,6 @@ namespace I2.Loc
                     l.OnLocalize(true);
         }
 
-        public string GetParameterValue(string name)
-        {
-            string value;
-            return values != null && values.TryGetValue(name, out value) ? value : null;
-        }
-
         /// <summary>The text with each {[NAME]} that has a value replaced by it.</summary>
         internal string Apply(string text)
         {

@@ -61,12 +61,6 @@ namespace SA.Android.App
             scheduled.Add(new Notification(id, title, message, fireAtUtc));
             Debug.Log("Notification " + id + " scheduled for " + fireAtUtc.ToString("u") + ": " + title + " - " + message);
         }
-
-        public static void Cancel(int id)
-        {
-            if (scheduled.RemoveAll(n => n.Id == id) > 0)
-                Debug.Log("Notification " + id + " cancelled");
-        }
     }
 }
 

@@ -20,7 +20,5 @@ namespace SA.Foundation.Templates
         public SA_Error Error { get; private set; }
 
         public bool IsSucceeded { get { return Error == null; } }
-
-        public bool IsFailed { get { return Error != null; } }
     }
 }

@@ -87,18 +87,6 @@ namespace UnityEngine
             Parameters[name] = dampTime <= 0f ? value : Mathf.Lerp(current, value, deltaTime / dampTime);
         }
 
-        public bool GetBool(string name)
-        {
-            object v;
-            return Parameters.TryGetValue(name, out v) && v is bool b && b;
-        }
-
-        public int GetInteger(string name)
-        {
-            object v;
-            return Parameters.TryGetValue(name, out v) && v is int i ? i : 0;
-        }
-
         public float GetFloat(string name)
         {
             object v;

@@ -6,8 +6,6 @@ namespace UnityEngine
 {
     public class Sprite : Object { }
 
-    public class Texture : Object { }
-
     public class Mesh : Object
     {
         public Vector3[] vertices = new Vector3[0];

@@ -118,7 +118,8 @@ public static class Scene
         return mask;
     }
 
-    /// <summary>Lengths of the scene's arrays, as many as the code's indices need.</summary>
+    /// <summary>Lengths of the scene's arrays, as many as the code's indices need, and the references
+    /// it leaves empty.</summary>
     static void SetArraySizes()
     {
         foreach (string deck in new[] { "Home", "Map", "Characters", "Boards", "Trick" })
@@ -133,6 +134,9 @@ public static class Scene
         Engine.ArraySizes["Board.trails"] = 2;
         Engine.ArraySizes["Ramp.lanes"] = 3;
         Engine.ArraySizes["RampLane.edges"] = 2;
+        // Set by GameState when it loads the location.
+        Engine.LeftEmpty.Add("Board.ramp");
+        Engine.LeftEmpty.Add("GameState.environment");
     }
 
     /// <summary>A new start of the program: the engine and the game's statics begin clean.</summary>

@@ -33,6 +33,9 @@ namespace Stubs
         /// given: one blank entry in an array of objects, none in other arrays).</summary>
         public static readonly Dictionary<string, int> ArraySizes = new Dictionary<string, int>();
 
+        /// <summary>Serialized references the scene leaves empty (None), keyed "Type.field".</summary>
+        public static readonly HashSet<string> LeftEmpty = new HashSet<string>();
+
         /// <summary>Called on Reset, so the stand-ins' own statics start clean.</summary>
         public static event Action OnReset;
 
@@ -56,6 +59,7 @@ namespace Stubs
             fixedTime = 0f;
             Errors.Clear();
             ArraySizes.Clear();
+            LeftEmpty.Clear();
             Time.Reset();
             OnReset?.Invoke();
         }
@@ -100,19 +104,16 @@ namespace Stubs
             {
                 fixedTime -= Time.fixedDeltaTime;
                 Time.inFixedStep = true;
-                foreach (MonoBehaviour b in Running())
-                    Call(b, "FixedUpdate");
+                Send("FixedUpdate");
                 FixedStep?.Invoke();
                 Time.inFixedStep = false;
             }
-            foreach (MonoBehaviour b in Running())
-                Call(b, "Update");
+            Send("Update");
             foreach (Coroutine c in coroutines.ToArray())
                 if (!c.done && c.Ready())
                     Guard(c.Advance);
             coroutines.RemoveAll(c => c.done);
-            foreach (MonoBehaviour b in Running())
-                Call(b, "LateUpdate");
+            Send("LateUpdate");
             foreach (KeyValuePair<Object, float> d in pendingDestroy.ToArray())
                 if (d.Value <= Time.time)
                 {
@@ -149,6 +150,14 @@ namespace Stubs
         {
             foreach (MonoBehaviour b in Running())
                 Call(b, "OnApplicationPause", paused);
+        }
+
+        /// <summary>A per-frame message to every started script still enabled when its turn comes.</summary>
+        static void Send(string message)
+        {
+            foreach (MonoBehaviour b in Running())
+                if (b.enableSent && b.started && !b.destroyed)
+                    Call(b, message);
         }
 
         static List<MonoBehaviour> Running()
@@ -273,7 +282,8 @@ namespace Stubs
                 for (Type t = target.GetType(); t != null && t.Assembly != typeof(Engine).Assembly; t = t.BaseType)
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(target) != null)
+                        if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0 || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.GetValue(target) != null
+                            || LeftEmpty.Contains(t.Name + "." + f.Name))
                             continue;
                         object value = BlankValue(f.FieldType, t.Name + "." + f.Name, f.Name, parent, placeholders);
                         if (value != null)
@@ -543,7 +553,7 @@ namespace Stubs
                 {
                     if (engineState.Contains(f.Name) || f.IsInitOnly && !engineType)
                         continue;
-                    if (engineType || f.IsPublic && !f.IsDefined(typeof(NonSerializedAttribute)) || f.IsDefined(typeof(SerializeField)))
+                    if (engineType || f.IsPublic && (f.Attributes & FieldAttributes.NotSerialized) == 0 || f.IsDefined(typeof(SerializeField)))
                         f.SetValue(to, f.GetValue(from));
                 }
             }

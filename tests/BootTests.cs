@@ -1,6 +1,8 @@
+using System.Collections.Generic;
 using System.Linq;
 using Stubs;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 /// <summary>Tests that start the game the way the Player does.</summary>
@@ -17,6 +19,12 @@ public abstract class SceneTest : TestScene
     }
 
     protected static GameUI UI { get { return GameState.Instance.gameUI; } }
+
+    /// <summary>The clips the sound pool is playing now.</summary>
+    protected static List<AudioClip> Playing()
+    {
+        return SoundManager.Instance.sfxs.Select(s => s.GetComponent<AudioSource>()).Where(a => a.isPlaying).Select(a => a.clip).ToList();
+    }
 
     public override void Dispose()
     {
@@ -117,5 +125,49 @@ public class NavigationTests : SceneTest
         currency.Refresh();
         Assert.Equal("55", currency.coinsText.text);
         Assert.Equal("7", currency.gemsText.text);
+    }
+
+    [Fact]
+    public void ButtonsGiveATapSoundAndASquash()
+    {
+        Boot();
+        GameObject button = Engine.Blank("button", UI.UIMainMenu.transform);
+        button.AddComponent<ButtonAddSfx>();
+        button.AddComponent<ButtonSquash>();
+        Engine.Step();
+
+        foreach (EventTrigger.Entry entry in button.GetComponent<EventTrigger>().triggers.Where(e => e.eventID == EventTriggerType.PointerDown))
+            entry.callback.Invoke(new PointerEventData(EventSystem.current));
+        Engine.Step(3);
+
+        Assert.Contains(SoundManager.Instance.sfx_tapButton, Playing());
+        Assert.True(button.transform.localScale.x > 1f);
+    }
+
+    [Fact]
+    public void TheEndOfAPerformanceBoostIsAnnouncedWithItsOwnSound()
+    {
+        Boot();
+        GameState.Instance.performanceBoostTimer = 0.5f;
+        Engine.Step(40);
+
+        Assert.Equal(0f, GameState.Instance.performanceBoostTimer);
+        Assert.True(UI.UIBoostNotification.activeSelf);
+        Assert.Contains(SoundManager.Instance.sfx_statBoost_ended, Playing());
+        Assert.DoesNotContain(SoundManager.Instance.sfx_statBoost_engaged, Playing());
+    }
+}
+
+public class DataRulesTests : SceneTest
+{
+    [Fact]
+    public void ACheapSpinOffersOneOfTheFirstPrizeLocationsWhateverThePrizeOrder()
+    {
+        Boot();
+        GameState.Instance.prizesOrder = 333;
+        string[] firstPrizes = { "flipskater.iap.location02", "flipskater.iap.location03", "flipskater.iap.location05" };
+
+        for (int i = 0; i < 10; i++)
+            Assert.Contains(GameState.Instance.data.GetRandomLockedLocation(), firstPrizes);
     }
 }

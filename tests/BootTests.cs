@@ -165,7 +165,8 @@ public class DataRulesTests : SceneTest
     {
         Boot();
         GameState.Instance.prizesOrder = 333;
-        string[] firstPrizes = { "flipskater.iap.location02", "flipskater.iap.location03", "flipskater.iap.location05" };
+        Data data = GameState.Instance.data;
+        string[] firstPrizes = { data.GetLocation(1).iap_id, data.GetLocation(2).iap_id, data.GetLocation(4).iap_id };
 
         for (int i = 0; i < 10; i++)
             Assert.Contains(GameState.Instance.data.GetRandomLockedLocation(), firstPrizes);

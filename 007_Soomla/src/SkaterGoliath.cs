@@ -79,7 +79,13 @@ public class SkaterGoliath
 
             if (first)
             {
-                new Init().Queue();
+                // The country the fill finds is the player's, for the ad consent.
+                Init init = new Init();
+                GoliathFill.RequestFillInit(init, () =>
+                {
+                    init.Queue();
+                    UnityThreadDispatcher.Invoke(() => GameState.Instance.SetUserCountry(init.Country), true);
+                });
                 new ClientInit().Queue();
             }
             NewSession().Queue();

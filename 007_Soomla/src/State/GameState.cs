@@ -149,7 +149,8 @@ public class GameState : MonoBehaviour
     const float pinataCooldownHours = 4f;
     const float promptDelayDays = 3f;
     const float musicFadeSpeed = 1f;
-    const string packId = "flipskater.iap.pack01";
+    const string iapPrefix = "flipskater.iap.";
+    const string packId = iapPrefix + "pack01";
 
     AudioSource music;
     float musicVolume = 1f;
@@ -195,8 +196,8 @@ public class GameState : MonoBehaviour
         foreach (Data.Location l in data.locations) ids.Add(l.iap_id);
         for (int i = 1; i <= 4; i++)
         {
-            ids.Add("flipskater.iap.coins0" + i);
-            ids.Add("flipskater.iap.gems0" + i);
+            ids.Add(iapPrefix + "coins0" + i);
+            ids.Add(iapPrefix + "gems0" + i);
         }
         AN_Billing.Connect(ids.ToArray(), products =>
         {
@@ -504,6 +505,19 @@ public class GameState : MonoBehaviour
         "mt", "nl", "pl", "pt", "ro", "sk", "si", "es", "se", "is", "li", "no", "gb"
     };
 
+    /// <summary>
+    /// The country the analytics found. Outside the EU no consent is asked, so it is given; inside it
+    /// the Settings switch and the consent dialog decide. The ad service is told.
+    /// </summary>
+    public void SetUserCountry(string countryCode)
+    {
+        userCountry = countryCode ?? "";
+        if (!IsEUCountry(userCountry))
+            userConsent = 1;
+        SaveBase();
+        Configurator.SetUserConsentGDPR(userConsent == 1);
+    }
+
     public bool IsEUCountry(string countryCode)
     {
         return !string.IsNullOrEmpty(countryCode) && Array.IndexOf(euCountries, countryCode.ToLowerInvariant()) != -1;
@@ -562,6 +576,12 @@ public class GameState : MonoBehaviour
     /// </summary>
     public void ShowAd(int type)
     {
+        // The Piñata's video waits for ad consent: the consent dialog's Agree plays it.
+        if (type == (int)adType.DoubleUp && userConsent != 1)
+        {
+            gameUI.ShowGDPRDialogue("pinata_popup");
+            return;
+        }
         float timeScale = Time.timeScale;
         Time.timeScale = 0f;
         RewardedVideo.Show(finished =>
@@ -654,8 +674,8 @@ public class GameState : MonoBehaviour
     {
         for (int i = 0; i < 4; i++)
         {
-            if (iapId == "flipskater.iap.coins0" + (i + 1)) coinsCount += coinPacks[i];
-            if (iapId == "flipskater.iap.gems0" + (i + 1)) goldCount += gemPacks[i];
+            if (iapId == iapPrefix + "coins0" + (i + 1)) coinsCount += coinPacks[i];
+            if (iapId == iapPrefix + "gems0" + (i + 1)) goldCount += gemPacks[i];
         }
         if (iapId == packId)
         {

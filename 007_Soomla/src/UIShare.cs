@@ -20,6 +20,8 @@ public class UIShare : MonoBehaviour {
         AN_WhatsappSharing sharing = new AN_WhatsappSharing();
         sharing.SetText("Flip Skater: " + LocalizationManager.GetTranslation("This game is cool Give it a try and we can compare scores") + " https://flipskater.example/share");
         sharing.Share();
+        GameState.Instance.shared = true;
+        GameState.Instance.SaveBase();
     }
     /// <summary>
     /// Only closing records a dismissal. Sharing closes the dialogue without calling

@@ -1,7 +1,11 @@
-// Stand-in for the publisher's newsfeed service (outside service; its news board is not rebuilt): it
-// holds the news it is given (none unless a test adds some), counts unread and urgent items for real,
-// and "shows" the board by logging it and marking the news read.
+// Stand-in for the publisher's newsfeed service (outside service; its news board is not rebuilt): where
+// the service fetches its news, this reads them from the text file that the environment variable
+// NEWSFEED_PATH names (none when unset or missing), one item a line: its title, urgent when the line
+// starts with "!". It counts unread and urgent items for real, and "shows" the board by logging it and
+// marking the news read.
+using System;
 using System.Collections.Generic;
+using System.IO;
 using Stubs;
 using UnityEngine;
 
@@ -21,7 +25,21 @@ public class TopSkaterNewsfeed
 
     readonly List<News> news = new List<News>();
 
-    public void AddNews(string title, bool urgent) { news.Add(new News { title = title, urgent = urgent }); }
+    TopSkaterNewsfeed()
+    {
+        string path = Environment.GetEnvironmentVariable("NEWSFEED_PATH");
+        if (string.IsNullOrEmpty(path) || !File.Exists(path))
+            return;
+        foreach (string line in File.ReadAllLines(path))
+        {
+            string title = line.Trim();
+            bool urgent = title.StartsWith("!");
+            if (urgent)
+                title = title.Substring(1).Trim();
+            if (title.Length > 0)
+                news.Add(new News { title = title, urgent = urgent });
+        }
+    }
 
     public bool AreThereShowableUrgents() { return news.Exists(n => n.urgent && !n.read); }
 

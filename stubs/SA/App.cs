@@ -1,6 +1,7 @@
 // Stand-in for the Android native plugin's app, content and utility parts (SA.Android.App,
-// SA.Android.Content, SA.Android.Utilities, SA.Android.Util; outside code, not rebuilt): there is no
-// Android activity to start, and local notifications are recorded in Scheduled and logged, not posted.
+// SA.Android.Content, SA.Android.Utilities, SA.Android.Util; outside code, not rebuilt): an activity
+// started for an intent logs the page it shows and returns, and local notifications are recorded in
+// Scheduled and logged, not posted.
 using System;
 using System.Collections.Generic;
 using SA.Android.Content;
@@ -12,6 +13,10 @@ namespace SA.Android.Content
 {
     public class AN_Intent
     {
+        internal AN_Intent(string page) { Page = page; }
+
+        /// <summary>The page the activity shows.</summary>
+        internal string Page { get; private set; }
     }
 }
 
@@ -19,11 +24,11 @@ namespace SA.Android.App
 {
     public class AN_ProxyActivity
     {
-        /// <summary>No activity can be started here: the callback gets a failed result later.</summary>
+        /// <summary>Shows the intent's page (logged); the callback gets its result when it returns.</summary>
         public void StartActivityForResult(AN_Intent intent, Action<SA_Result> callback)
         {
-            Debug.Log("Android: no activity started (not available)");
-            ServiceCallbacks.Later(() => callback(new SA_Result(new SA_Error(0, "activities are not available"))));
+            Debug.Log("Android: page shown: " + intent.Page);
+            ServiceCallbacks.Later(() => callback(new SA_Result()));
         }
 
         public void Finish() { }

@@ -1,5 +1,5 @@
 // Stand-in for the Android native plugin's WhatsApp sharing (SA.Android.Social; outside service, not
-// rebuilt): WhatsApp is not installed here, and a share is only logged.
+// rebuilt): the phone has WhatsApp installed, and a share is logged as sent.
 using UnityEngine;
 
 namespace SA.Android.Social
@@ -8,10 +8,10 @@ namespace SA.Android.Social
     {
         string text = "";
 
-        public static bool IsAppInstalled { get { return false; } }
+        public static bool IsAppInstalled { get { return true; } }
 
         public void SetText(string text) { this.text = text; }
 
-        public void Share() { Debug.Log("WhatsApp share (not sent, app not installed): " + text); }
+        public void Share() { Debug.Log("WhatsApp share sent: " + text); }
     }
 }

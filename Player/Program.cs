@@ -1,7 +1,8 @@
 // The start: plays the host's part and no more. It loads the scene, then reads commands from standard
 // input, one a line:
 //   frames N                  runs N frames
-//   tap Type.Method [args]    calls a public method on the scene's instance of Type (Type#2: the second)
+//   tap Type.Method [args]    calls a public method on the scene's instance of Type (Type#2: the second,
+//                             Type@Name: the one on the object called Name)
 //   show Type.member[.member] prints a value
 //   touch down|up X Y         pointer input
 //   key Escape                a key for the next frame (Escape is the Android Back button)
@@ -65,16 +66,18 @@ public static class Program
         }
     }
 
-    /// <summary>The scene's instance of "Type" or "Type#N".</summary>
+    /// <summary>The scene's instance of "Type", "Type#N" or "Type@Name" (on the object called Name).</summary>
     static object Instance(string name, out Type type)
     {
         string[] parts = name.Split('#');
+        string[] named = parts[0].Split('@');
+        parts[0] = named[0];
         type = typeof(GameState).Assembly.GetType(parts[0]) ?? typeof(Engine).Assembly.GetTypes().FirstOrDefault(t => t.Name == parts[0]);
         if (type == null)
             throw new ArgumentException("no type " + parts[0]);
         if (!typeof(Component).IsAssignableFrom(type))
             return null;
-        List<Component> found = Engine.Components(type);
+        List<Component> found = Engine.Components(type).Where(c => named.Length == 1 || c.gameObject.name == named[1]).ToList();
         int index = parts.Length > 1 ? int.Parse(parts[1]) - 1 : 0;
         if (index >= found.Count)
             throw new ArgumentException("no " + name + " in the scene");

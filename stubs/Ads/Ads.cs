@@ -1,7 +1,8 @@
 // Stand-in for the ad service SDK (namespace Mc.Ads; outside service, not rebuilt): no ad network is
 // reached. The consent is kept; an interstitial is ready once preloaded (a frame later) and plays a
 // blank ad for InterstitialSeconds of unscaled time, then closes; a rewarded video plays blank for
-// RewardedSeconds and reports that it was watched to the end.
+// RewardedSeconds and reports that it was watched to the end (only a test's own code may set
+// WatchedToTheEnd false, to have the viewer close it early).
 using System;
 using Stubs;
 using UnityEngine;
@@ -73,12 +74,22 @@ namespace Mc.Ads
     {
         public const float RewardedSeconds = 2f;
 
-        static RewardedVideo() { Engine.OnReset += () => IsShowing = false; }
+        static RewardedVideo()
+        {
+            Engine.OnReset += () =>
+            {
+                IsShowing = false;
+                WatchedToTheEnd = true;
+            };
+        }
 
         public static bool IsShowing { get; private set; }
 
-        /// <summary>Plays a blank video, then reports finished = true (false at once if one is already
-        /// playing).</summary>
+        /// <summary>True: the viewer watches each video to the end. Set false only by a test's own code.</summary>
+        public static bool WatchedToTheEnd = true;
+
+        /// <summary>Plays a blank video, then reports whether it was watched to the end (false at once
+        /// if one is already playing).</summary>
         public static void Show(Action<bool> onFinished)
         {
             if (IsShowing)
@@ -93,9 +104,9 @@ namespace Mc.Ads
             ServiceCallbacks.Later(() =>
             {
                 IsShowing = false;
-                Debug.Log("Ads: rewarded video finished");
+                Debug.Log(WatchedToTheEnd ? "Ads: rewarded video finished" : "Ads: rewarded video closed early");
                 if (onFinished != null)
-                    onFinished(true);
+                    onFinished(WatchedToTheEnd);
             }, RewardedSeconds);
         }
     }

@@ -45,11 +45,9 @@ public class RampLane : MonoBehaviour
             c.enabled = enable;
     }
 
-    // Sorts the colliders under the lane (and under profile B) once.
+    // Sorts the colliders under the lane (and under profile B) as they are now.
     void Collect()
     {
-        if (profileA != null)
-            return;
         List<Collider2D> b = new List<Collider2D>();
         if (profileColliderB != null)
             b.AddRange(profileColliderB.GetComponentsInChildren<Collider2D>(true));

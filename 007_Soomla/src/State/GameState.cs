@@ -221,7 +221,8 @@ public class GameState : MonoBehaviour
 
         FinishTrainings();
 
-        if (gamesPlayed >= 4 && challengesTime <= DateTime.UtcNow)
+        // While the challenges screen is open, its own Update renews the set and its items.
+        if (gamesPlayed >= 4 && challengesTime <= DateTime.UtcNow && !gameUI.UIChallenges.activeSelf)
             data.GetNewChallenges();
 
         music.volume = Mathf.MoveTowards(music.volume, musicTarget, musicFadeSpeed * Time.unscaledDeltaTime);

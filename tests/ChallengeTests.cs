@@ -153,7 +153,7 @@ public class ChallengeTests : RunTest
         Assert.DoesNotContain(skipped.id, others);
         Assert.True(skipped.skipped);
         Assert.Equal(skipped.id, item.challengeId);
-        Assert.Equal(skipped.title, item.title.text);
+        Assert.Equal(Data.GetChallenge(skipped.id).title, item.title.text);
         Assert.All(Items(), i => Assert.False(i.skipButton.activeSelf));
         Assert.Equal(skipped.id, EncryptedPlayerPrefs.GetInt("ach1id", -1));
         Assert.Empty(Engine.Errors);

@@ -38,7 +38,8 @@ public class ChallengeTests : RunTest
         Engine.Step(2);
     }
 
-    static bool Received(string type, params string[] fields)
+    /// <summary>Whether the analytics server stand-in receives an event of the type with these fields.</summary>
+    internal static bool Received(string type, params string[] fields)
     {
         return FramesUntil(() => Scene.Server.Events.Any(e => e.Type == type && fields.All(e.Json.Contains)));
     }
@@ -80,6 +81,7 @@ public class ChallengeTests : RunTest
     public void RunsAndTheirCoinsAdvanceTheChallengesAndAFinishedOneGetsABadgeANotificationAndAnEvent()
     {
         BootPastTutorials(4);
+        // An ad break was just shown, so the second run starts from the results.
         GameState.Instance.lastInterstitialTime = DateTime.UtcNow;
         GameState.Instance.challengesBadgeOn = false;
         Data.activeChallenges.Clear();
@@ -235,11 +237,6 @@ public class ChallengeTests : RunTest
 /// <summary>What the analytics server stand-in receives from the game.</summary>
 public class GameAnalyticsTests : RunTest
 {
-    static bool Received(string type, params string[] fields)
-    {
-        return FramesUntil(() => Scene.Server.Events.Any(e => e.Type == type && fields.All(e.Json.Contains)));
-    }
-
     [Fact]
     public void TheEndOfARunSendsTheMatchAndTheCoinsItEarned()
     {
@@ -249,8 +246,8 @@ public class GameAnalyticsTests : RunTest
         Rider.jumpCount = 5;
         Rider.pickups = 3;
         Crash();
-        Assert.True(Received("match", "\"score\":1850", "\"jumps\":5", "\"save_me_count\":0", "\"duration\":"));
-        Assert.True(Received("currency_flow", "\"flow\":\"earned\"", "\"currency\":\"coin\"", "\"amount\":6", "\"reason\":\"match_end\""));
+        Assert.True(ChallengeTests.Received("match", "\"score\":1850", "\"jumps\":5", "\"save_me_count\":0", "\"duration\":"));
+        Assert.True(ChallengeTests.Received("currency_flow", "\"flow\":\"earned\"", "\"currency\":\"coin\"", "\"amount\":6", "\"reason\":\"match_end\""));
     }
 
     [Fact]
@@ -266,12 +263,13 @@ public class GameAnalyticsTests : RunTest
         string saved = Path.Combine(Application.persistentDataPath, "Goliath.data");
         Assert.True(FramesUntil(() => File.Exists(saved) && File.ReadAllText(saved).Contains("vending_coins") && File.ReadAllText(saved).Contains("\"cost\":100")));
 
+        // The app goes to the background and comes back with the server up again.
         Engine.Pause(true);
         Scene.StartServices();
         Engine.Pause(false);
-        Assert.True(Received("virtual_currency_purchase", "\"currency_name\":\"coin\"", "\"currency_amount\":100", "\"product_id\":\"vending_coins\""));
-        Assert.True(Received("currency_flow", "\"flow\":\"spent\"", "\"amount\":100", "\"reason\":\"vending_machine\""));
-        Assert.True(Received("vending", "\"flow_type\":\"vending_coins\"", "\"currency\":\"coin\"", "\"cost\":100"));
+        Assert.True(ChallengeTests.Received("virtual_currency_purchase", "\"currency_name\":\"coin\"", "\"currency_amount\":100", "\"product_id\":\"vending_coins\""));
+        Assert.True(ChallengeTests.Received("currency_flow", "\"flow\":\"spent\"", "\"amount\":100", "\"reason\":\"vending_machine\""));
+        Assert.True(ChallengeTests.Received("vending", "\"flow_type\":\"vending_coins\"", "\"currency\":\"coin\"", "\"cost\":100"));
         Assert.Empty(Engine.Errors);
     }
 }

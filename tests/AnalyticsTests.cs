@@ -64,19 +64,53 @@ public class AnalyticsTests : TestScene
         closed.Stop();
         StartGoliath("user-1");
         Goliath.Instance.Queue("level_up", "{\"level\":3}");
+        Goliath.Instance.Queue("level_up", "{\n  \"level\": 4\n}");
         string saved = Path.Combine(Application.persistentDataPath, "Goliath.data");
-        Assert.True(SpinUntil(() => File.Exists(saved) && File.ReadAllText(saved).Contains("json {\"level\":3}")));
+        Assert.True(SpinUntil(() => File.Exists(saved) && File.ReadAllText(saved).Contains("json {\"level\":3}") && File.ReadAllText(saved).Contains("\"level\": 4")));
         Goliath.Instance.Stop();
         Assert.Contains("json {\"level\":3}", File.ReadAllText(saved));
+        // A pause and resume before the upload keeps each event once.
+        Goliath.Instance.Start();
+        Goliath.Instance.Stop();
+        Assert.Equal(2, File.ReadAllLines(saved).Count(line => line.StartsWith("json ")));
 
         using (AnalyticsServer restarted = new AnalyticsServer("test-api-key", "test-hmac-key"))
         {
             restarted.Start();
             Environment.SetEnvironmentVariable("GOLIATH_SERVER_URL", restarted.EventsUrl);
-            StartGoliath("user-1");
-            Assert.True(FramesUntil(() => restarted.Events.Count > 0, 15000), "refused: " + restarted.PackagesRefused);
-            Assert.True(restarted.Events.Count == 1, string.Join(" | ", restarted.Events.Select(e => e.Type + " " + e.UserId + " " + e.Json)));
+            // The saved events go out under their own user and session, even before the ids are set.
+            Goliath.Instance.Init("test-api-key", "test-hmac-key");
+            Goliath.Instance.UserId = null;
+            Goliath.Instance.SessionId = null;
+            Goliath.Instance.Start();
+            Assert.True(FramesUntil(() => restarted.Events.Count > 1, 15000), "refused: " + restarted.PackagesRefused);
+            Assert.True(restarted.Events.Count == 2, string.Join(" | ", restarted.Events.Select(e => e.Type + " " + e.UserId + " " + e.Json)));
+            Assert.All(restarted.Events, e => Assert.Equal("user-1 session-1", e.UserId + " " + e.SessionId));
+            Assert.Contains(restarted.Events, e => e.Json.Contains("\"level\": 4"));
+
+            // Stopped, the client keeps a new event until it starts again.
+            Goliath.Instance.UserId = "user-2";
+            Goliath.Instance.SessionId = "session-2";
+            Goliath.Instance.Stop();
+            Goliath.Instance.Queue("level_up", "{\"level\":5}");
+            System.Threading.Thread.Sleep(500);
+            Assert.Equal(2, restarted.Events.Count);
+            Goliath.Instance.Start();
+            Assert.True(FramesUntil(() => restarted.Events.Count == 3, 15000));
+            Assert.Equal("user-2", restarted.Events[2].UserId);
         }
+    }
+
+    [Fact]
+    public void APackageTheServerAnswersWithAnErrorIsKept()
+    {
+        Goliath.Instance.Init("other-api-key", "test-hmac-key");
+        Goliath.Instance.UserId = "user-1";
+        Goliath.Instance.SessionId = "session-1";
+        Goliath.Instance.Start();
+        Goliath.Instance.Queue("level_up", "{\"level\":6}");
+        string saved = Path.Combine(Application.persistentDataPath, "Goliath.data");
+        Assert.True(SpinUntil(() => server.PackagesRefused > 0 && File.Exists(saved) && File.ReadAllText(saved).Contains("json {\"level\":6}")));
     }
 
     [Fact]
@@ -102,11 +136,19 @@ public class AnalyticsTests : TestScene
     }
 
     [Fact]
-    public void AnUnknownOrMalformedReplyItemIsSkipped()
+    public void AnOptimoveOfferIsPublishedAndAnUnknownOrMalformedReplyItemIsSkipped()
     {
         new GameObject("dispatcher").AddComponent<UnityThreadDispatcher>();
         List<string> groups = new List<string>();
         EventDispatcher.GlobalInstance.AddSubscriber(null, (type, args) => groups.Add(((GoliathEvents.Libra)args[0]).Trial + ((GoliathEvents.Libra)args[0]).Group), "libra");
+        List<GoliathEvents.Optimove> offers = new List<GoliathEvents.Optimove>();
+        EventDispatcher.GlobalInstance.AddSubscriber(null, (type, args) => offers.Add((GoliathEvents.Optimove)args[0]), "optimove");
+
+        GoliathEvents.send(Json.Deserialize("{\"content\":[{\"type\":\"optimove\",\"content\":[{\"end_date_ts\":86400,\"start_date_ts\":0,\"template_id\":1000042}]},{\"type\":\"libra\",\"t\":\"Z\"}]}"));
+        Engine.Step();
+        Assert.Equal(1000042, Assert.Single(offers).TemplateId);
+        Assert.Equal(new DateTime(1970, 1, 2), offers[0].EndDate);
+        Assert.Contains("tZ", groups);
 
         GoliathEvents.send(Json.Deserialize("{\"content\":[{\"type\":\"weather\"},{\"type\":\"libra\",\"t\":\"X\"}]}"));
         GoliathEvents.send(Json.Deserialize("not json"));
@@ -135,6 +177,19 @@ public class AnalyticsTests : TestScene
         Assert.True(SpinUntil(() => looked != null));
         Assert.Equal("guest", looked.LoginType);
         Assert.Equal("en", looked.Country);
+
+        // A callback that throws after the saved country is read still runs once.
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "Country.data"), "de\n");
+        int calls = 0;
+        GoliathFill.RequestFillInit(new Init(), () => { calls++; throw new InvalidOperationException(); });
+        Assert.True(SpinUntil(() => calls > 0));
+        Assert.False(System.Threading.SpinWait.SpinUntil(() => calls > 1, 1000));
+
+        ClientInit device = new ClientInit { DeviceId = "device-1" };
+        bool filled = false;
+        GoliathFill.RequestFillClientInit(device, () => filled = true);
+        Assert.True(SpinUntil(() => filled));
+        Assert.Equal("device-1", device.DeviceId);
     }
 
     static bool SpinUntil(Func<bool> condition)

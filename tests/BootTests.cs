@@ -67,6 +67,18 @@ public class BootTests : SceneTest
         Assert.Equal(777, GameState.Instance.data.GetLocation(0).highscore);
         Assert.Equal(music, GameState.Instance.musicOn);
     }
+
+    [Fact]
+    public void AFloatingLabelTurnsItsFaceAwayFromTheCameraSoItsTextReadsForwards()
+    {
+        Boot();
+        Camera camera = Camera.main;
+        camera.transform.rotation = Quaternion.Euler(20f, 30f, 0f);
+        CameraFacingBillboard label = Engine.Blank("label", Engine.Blank("holder", null).transform).AddComponent<CameraFacingBillboard>();
+        label.m_Camera = camera;
+        Engine.Step();
+        Assert.True(Vector3.Dot(label.transform.rotation * Vector3.forward, camera.transform.rotation * Vector3.forward) > 0.99f);
+    }
 }
 
 public class NavigationTests : SceneTest
@@ -142,6 +154,17 @@ public class NavigationTests : SceneTest
 
         Assert.Contains(SoundManager.Instance.sfx_tapButton, Playing());
         Assert.True(button.transform.localScale.x > 1f);
+    }
+
+    [Fact]
+    public void ASoundPlayedAtALowPitchKeepsItsSlotUntilItEnds()
+    {
+        Boot();
+        AudioSource source = SoundManager.Instance.PlayClipAtPoint(SoundManager.Instance.sfx_tapButton, Vector3.zero, 0.7f, 1f);
+        Engine.Step(75);
+        Assert.Contains(SoundManager.Instance.sfx_tapButton, Playing());
+        Engine.Step(30);
+        Assert.False(source.gameObject.activeSelf);
     }
 
     [Fact]

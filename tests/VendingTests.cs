@@ -65,6 +65,10 @@ public class VendingTests : MenuTest
         Tap("UIVending.ButtonSpin true");
         Engine.Step();
         Assert.False(Vending.buttonFreeSpin.activeSelf || Vending.buttonBack.activeSelf || UI.UICurrency.activeSelf);
+        // Android Back does not leave the machine while it spins.
+        Program.Run("key Escape");
+        Engine.Step();
+        Assert.Equal(gameState.Vending, GameState.currentGameState);
         Spun();
         Data.Character skater = Game.data.GetCharacter("flipskater.iap.character02");
         Assert.True(skater.unlocked);

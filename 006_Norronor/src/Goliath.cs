@@ -182,6 +182,12 @@ namespace Norronor
 			started = false;
 			Serialize();
 
+			/* The saved file holds the queue now; Start loads it back. */
+			lock ( events )
+			{
+				events.Clear();
+			}
+
 			Logger.Log( string.Format( "[INFO ] Goliath stopped" ) );
 		}
 
@@ -225,10 +231,14 @@ namespace Norronor
 				}
 
 				// Each queued event reschedules the timer to 1 ms, replacing the pending 5 s wait.
+				// Before Start or after Stop it only waits in the queue.
 				Logger.Log( string.Format( "[INFO ] Event queued" ) );
 
 				/* Send ASAP. */
-				timer.Change( 1, Timeout.Infinite );
+				if ( started )
+				{
+					timer.Change( 1, Timeout.Infinite );
+				}
 
 				return true;
 			}
@@ -257,8 +267,11 @@ namespace Norronor
 			finally
 			{
 				// The timer is one-shot, so rearming it here keeps the cycle going, even after an
-				// error.
-				timer.Change( transmissionInterval, Timeout.Infinite );
+				// error, until Stop.
+				if ( started )
+				{
+					timer.Change( transmissionInterval, Timeout.Infinite );
+				}
 			}
 
 			return;
@@ -282,6 +295,16 @@ namespace Norronor
                     return null;
                 }
 
+                // A package carries one user and session: it ends before an event of another.
+                for (int n = 1; n < pkgSize; n++)
+                {
+                    if (events[n].userId != events[0].userId || events[n].sessionId != events[0].sessionId)
+                    {
+                        pkgSize = n;
+                        break;
+                    }
+                }
+
                 package = new Event[pkgSize];
                 events.CopyTo(0, package, 0, pkgSize);
                 // Events leave the queue before sending; Transmit puts them back if the upload
@@ -297,7 +320,7 @@ namespace Norronor
             /* Estimate the size of the StringBuilder allocation needed to prevent dynamic resizing.
                128: adding constant stuff, first timestamp and separators + more.
                128 + (128 + content): per type and per event */
-            size = 128 + userId.Length + sessionId.Length;
+            size = 128 + package[0].userId.Length + package[0].sessionId.Length;
             currType = null;
 
             for (int i = 0; i < package.Length; i++)
@@ -322,9 +345,9 @@ namespace Norronor
             builder.Append("{\"global_parameters\":{\"timestamp\":")
                    .Append(now)
                    .Append(",\"user_id\":\"")
-                   .Append(userId)
+                   .Append(package[0].userId)
                    .Append("\",\"session_id\":\"")
-                   .Append(sessionId)
+                   .Append(package[0].sessionId)
                    .Append("\"},\"events\":{");
 
             currType = null;
@@ -425,6 +448,7 @@ namespace Norronor
 					var task = http.PostAsync( uri,  new StringContent( body ) );
 					/* Block until the request is complete. */
 					task.Wait();
+					task.Result.EnsureSuccessStatusCode();
 
 					Logger.Log( string.Format( "[DEBUG] Reading server response" ) );
 
@@ -434,8 +458,8 @@ namespace Norronor
 
 					Logger.Log( string.Format( "[DEBUG] Received response {0}", response ) );
 
-					// Any response that can be read counts as delivered, whatever its status code;
-					// only exceptions requeue.
+					// Only a success status counts as delivered; an error status throws and
+					// requeues, as any other exception does.
 					GoliathEvents.send( Json.Deserialize( response ) );
 				}
 			}
@@ -492,9 +516,10 @@ namespace Norronor
 					file.Write( "type " );
 					file.WriteLine( evt.type );
 					file.Write( "json " );
-					// ids, type and json must not contain line breaks, or the reader splits them
-					// into separate keys.
-					file.WriteLine( evt.json );
+					// ids and type must not contain line breaks, or the reader splits them into
+					// separate keys. In json they can only stand between tokens, so they are
+					// written as spaces, which keeps brace in place.
+					file.WriteLine( evt.json.Replace( '\r', ' ' ).Replace( '\n', ' ' ) );
 					file.Write( "timeCreated " );
 					file.WriteLine( evt.timeCreated );
 					file.WriteLine( "end" );

@@ -143,6 +143,8 @@ namespace Norronor
 		{
 			/* {"type":"optimove","content":[{"end_date_ts":1517498002,"start_date_ts":1516114182,"template_id":1000042}]} */
 
+			// The template's fields are in the item's own content list.
+			dict = ( dict["content"] as IList<object> )[0] as IDictionary<string,object>;
 			long? templateId = dict["template_id"] as long?;
 			// as long? is null unless the number is boxed as long; .Value then throws, and send
 			// catches it.

@@ -225,9 +225,12 @@ namespace Norronor
 					}) )
 					{
 						Logger.Log( "[WARN ] Unsupported call to Application.RequestAdvertisingIdentifierAsync" );
-						// Without the platform call, DeviceId becomes an empty string and
+						// Without the platform call, an unset DeviceId becomes an empty string and
 						// AdvertisingTrackingEnabled is left as it was.
-						evt.DeviceId = "";
+						if ( ! evt.IsDeviceIdSet )
+						{
+							evt.DeviceId = "";
+						}
 						cb();
 					}
 				}
@@ -319,20 +322,24 @@ namespace Norronor
 				// thread-pool thread.
 				Task task = new Task( delegate()
 				{
+					string country = null;
+
 					try
 					{
 						// Only the first line is used; an empty file throws here and is reported
 						// as null.
-						string country = File.ReadAllLines( countryPath )[0];
+						country = File.ReadAllLines( countryPath )[0];
 						Logger.Log( string.Format( "[INFO ] Got saved country {0}", country ) );
-						cb( country );
 					}
 					catch ( Exception e )
 					{
 						Logger.Log( string.Format( "[ERROR] Error getting saved country: {0}",
 						                           e.ToString() ) );
-						cb( null );
 					}
+
+					// Outside the try, so an exception thrown by cb is not taken for a failed
+					// read and cb runs once.
+					cb( country );
 					return;
 				});
 
@@ -406,9 +413,11 @@ namespace Norronor
 				String uri = Environment.GetEnvironmentVariable( "GOLIATH_COUNTRY_URL" ) ?? "https://ip2c.example/";
 
 				// The continuation runs on a thread-pool thread; if the request failed,
-				// task.Result throws and the catch reports null.
+				// task.Result throws and null is reported.
 				http.GetAsync( uri ).ContinueWith( delegate( Task<HttpResponseMessage> task )
 				{
+					String country = null;
+
 					try
 					{
 						var task2 = task.Result.Content.ReadAsStringAsync();
@@ -421,12 +430,10 @@ namespace Norronor
 						// non-object or a null code throws, and the caller gets null.
 						var dict = Json.Deserialize( response ) as IDictionary<string,object>;
 						var country2 = dict["country"] as IDictionary<string,object>;
-						String country = country2["code"] as string;
+						country = country2["code"] as string;
 
 						/* We only use lower case so let's enforce it. */
 						country = country.ToLower();
-
-						cb( country );
 
 						Logger.Log( string.Format( "[INFO ] Got country {0} from webservice",
 						                           country ) );
@@ -435,12 +442,14 @@ namespace Norronor
 					{
 						Logger.Log( string.Format( "[ERROR] Error getting country from webservice: {0}",
 					                           e.ToString() ) );
-						cb( null );
 					}
 					finally
 					{
 						http.Dispose();
 					}
+
+					// Outside the try, as in GetSavedCountry: cb runs once, with null on failure.
+					cb( country );
 					return;
 				});
 			}

@@ -579,7 +579,7 @@ public class Board : MonoBehaviour {
             if(GameState.Instance.GetActivePickupCount() <= 8) {
                 Vector2 spawnPos = ramp.GetRandomSpawnPos();
                 int randomLane = UnityEngine.Random.Range(0, ramp.lanes.Length - 1);
-                if(activeLane == randomLane) {
+                if(randomLane >= activeLane) {
                     randomLane++;
                     if(randomLane >= GameState.Instance.board.ramp.lanes.Length) {
                         randomLane = 0;

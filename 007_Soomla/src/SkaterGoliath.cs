@@ -59,8 +59,8 @@ public class SkaterGoliath
                 return;
             Goliath goliath = Goliath.Instance;
             bool first = !ready;
-            // Start adds the saved queue to the one in memory, so after a Stop Init empties
-            // memory first (Stop saved it): unsent events come back once, not twice.
+            // Init at each start reads the server's address anew; the queue Stop saved comes
+            // back from disk in Start.
             goliath.Init(ApiKey, HmacKey);
             if (first)
             {

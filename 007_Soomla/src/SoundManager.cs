@@ -126,8 +126,8 @@ public class SoundManager : MonoBehaviour {
 					sfxsAudio.volume = _volume;
 					sfxsAudio.Play ();
                     // Unscaled time frees slots even while Time.timeScale is 0. The extra 0.1 s
-                    // gives a margin past the clip's length.
-                    StartCoroutine(DisableInSeconds(sfxs[i], _clip.length));
+                    // gives a margin past the clip's length at its pitch.
+                    StartCoroutine(DisableInSeconds(sfxs[i], _clip.length / _pitch));
                     return sfxsAudio;
 				}
 			}

@@ -409,9 +409,9 @@ public class UIBoard : MonoBehaviour
         string iap_id = shopItems[selectedItemIndex].GetComponent<ShopButton>().iap_id;
         Data.Board board = GameState.Instance.data.GetBoard(iap_id);
         // The upgrade tutorial appears only when the centred board can start a free upgrade from a
-        // duplicate. The currency bar and deck are hidden until StartUpgrade consumes that
-        // duplicate.
-        if (!GameState.Instance.upgradeTutorialComplete && board.unlocked && board.duplicates > 0 && !board.trainingOn)
+        // duplicate, on a skill below 10. The currency bar and deck are hidden until StartUpgrade
+        // consumes that duplicate.
+        if (!GameState.Instance.upgradeTutorialComplete && board.unlocked && board.duplicates > 0 && !board.trainingOn && (board.height < 10 || board.acceleration < 10))
         {
             GameState.Instance.gameUI.UICurrency.SetActive(false);
             GameState.Instance.gameUI.UIDeck.GetComponent<UIDeck>().Hide();

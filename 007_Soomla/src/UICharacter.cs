@@ -308,8 +308,8 @@ public class UICharacter : MonoBehaviour {
                 shopItems[i].GetComponent<ShopButton>().rareImage.SetActive(character.iap_id.Equals("flipskater.iap.character06"));
 			}
 
-			shopItems[i].GetComponent<ShopButton>().itemModelHolder.transform.GetChild(0).GetComponent<GameCharacter>().board.GetComponent<MeshFilter>().mesh = obj.GetComponent<MeshFilter>().mesh;
-			shopItems[i].GetComponent<ShopButton>().itemModelHolder.transform.GetChild(0).GetComponent<GameCharacter>().board.GetComponent<MeshRenderer>().material = obj.GetComponent<MeshRenderer>().material;
+			shopItems[i].GetComponent<ShopButton>().itemModelHolder.transform.GetChild(0).GetComponent<GameCharacter>().board.GetComponent<MeshFilter>().mesh = obj.GetComponent<MeshFilter>().sharedMesh;
+			shopItems[i].GetComponent<ShopButton>().itemModelHolder.transform.GetChild(0).GetComponent<GameCharacter>().board.GetComponent<MeshRenderer>().material = obj.GetComponent<MeshRenderer>().sharedMaterial;
 			shopItems[i].GetComponent<ShopButton>().itemModelHolder.transform.GetChild(0).transform.GetComponentInChildren<Animator> ().SetLayerWeight (GameState.Instance.data.GetCharacterAnimLayer (GameState.Instance.data.GetCharacter (shopItems [i].GetComponent<ShopButton> ().iap_id).id), 1);
 		}
 		countText.text = (GameState.Instance.data.characters.Count - GameState.Instance.data.GetLockedCharacterCount()) + "/" + GameState.Instance.data.characters.Count;

@@ -169,7 +169,7 @@ public class UIDeck : MonoBehaviour
 		{
 			// The bar is only moved below the screen when it is hidden, so calling Show again
 			// while it is visible does not restart the slide.
-			deck.GetComponent<RectTransform>().anchoredPosition = new Vector3(deck.transform.position.x,-200);
+			deck.GetComponent<RectTransform>().anchoredPosition = new Vector3(deck.GetComponent<RectTransform>().anchoredPosition.x,-200);
 			gameObject.SetActive(true);
 		}
 		shown = true;
@@ -232,7 +232,7 @@ public class UIDeck : MonoBehaviour
 	public void Hide()
 	{
 		// Resets to the off-screen start position so the next Show slides up from y = -200.
-		deck.GetComponent<RectTransform>().anchoredPosition = new Vector3(deck.transform.position.x,-200);
+		deck.GetComponent<RectTransform>().anchoredPosition = new Vector3(deck.GetComponent<RectTransform>().anchoredPosition.x,-200);
 		shown = false;
 		gameObject.SetActive(false);
 	}

@@ -17,6 +17,7 @@ public class UIDialogue : MonoBehaviour
 	public GameObject dialogue;
 	Color bgcolor;
 	Vector3 scale;
+	static int backFrame = -1;
 	void Awake()
 	{
 		bgcolor = background.GetComponent<Image>().color;
@@ -40,10 +41,10 @@ public class UIDialogue : MonoBehaviour
     private void Update()
     {
         // Every active dialog runs this check, and the Android back key closes only the first open
-        // pop-up in this fixed order. Closing is idempotent, so several instances reaching the
-        // same one do no harm.
-        if (Application.platform == RuntimePlatform.Android && Input.GetKeyDown(KeyCode.Escape))
+        // pop-up in this fixed order: the first dialog to see the press in a frame takes it.
+        if (Application.platform == RuntimePlatform.Android && Input.GetKeyDown(KeyCode.Escape) && backFrame != Time.frameCount)
         {
+            backFrame = Time.frameCount;
             if (GameState.Instance.gameUI.UINotEnoughCoins.activeSelf)
             {
                 GameState.Instance.gameUI.UINotEnoughCoins.GetComponent<UIDialogue>().Close();

@@ -151,7 +151,7 @@ public class UIVending : MonoBehaviour
     void Update()
     {
         // Android back key closes the topmost dialogue first and leaves the screen only when none
-        // is open.
+        // is open and no spin runs, as Back is hidden during a spin.
         if (Application.platform == RuntimePlatform.Android
         && Input.GetKeyDown(KeyCode.Escape))
         {
@@ -164,7 +164,7 @@ public class UIVending : MonoBehaviour
             {
                 UISpinWithCash.GetComponent<UIDialogue>().Close();
             }
-            else
+            else if (!spinning)
             {
                 GameState.Instance.gameUI.ChangeState(gameState.MainMenu);
             }

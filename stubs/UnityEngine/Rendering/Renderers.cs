@@ -17,6 +17,9 @@ namespace UnityEngine
             }
             set { materialValue = value; }
         }
+
+        /// <summary>The same blank Material: there is no asset to copy from.</summary>
+        public Material sharedMaterial { get { return material; } set { material = value; } }
     }
 
     public class MeshRenderer : Renderer { }
@@ -41,5 +44,8 @@ namespace UnityEngine
             }
             set { meshValue = value; }
         }
+
+        /// <summary>The same blank Mesh: there is no asset to copy from.</summary>
+        public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
     }
 }

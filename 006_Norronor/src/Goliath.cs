@@ -257,7 +257,13 @@ namespace Norronor
 			try
 			{
 				goliath.Transmit();
-				goliath.Serialize();
+
+				// After Stop the file holds Stop's save, and what Transmit put back waits in
+				// memory for Start.
+				if ( started )
+				{
+					goliath.Serialize();
+				}
 			}
 			catch ( Exception e )
 			{

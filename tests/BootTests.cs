@@ -10,12 +10,15 @@ public abstract class SceneTest : TestScene
 {
     protected SceneTest() { Scene.StartServices(); }
 
-    /// <summary>Loads the scene and waits until the analytics session of this launch has started.</summary>
+    /// <summary>
+    /// Loads the scene and waits until the analytics session of this launch has started. Events of an
+    /// earlier session still queued go first, in a package of their own, and packages are 5 s apart.
+    /// </summary>
     protected static void Boot()
     {
         int started = Scene.Server.Events.Count(e => e.Type == "init");
         Scene.Load();
-        Assert.True(FramesUntil(() => Scene.Server.Events.Count(e => e.Type == "init") > started));
+        Assert.True(FramesUntil(() => Scene.Server.Events.Count(e => e.Type == "init") > started, 20000));
     }
 
     protected static GameUI UI { get { return GameState.Instance.gameUI; } }

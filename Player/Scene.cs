@@ -146,6 +146,7 @@ public static class Scene
         GameState.currentGameState = global::gameState.None;
         GameState.previousGameState = global::gameState.None;
         typeof(SkaterGoliath).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(UIDialogue).GetField("backFrame", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1);
         // Work the last start handed to the main thread ends with it.
         ((System.Collections.Concurrent.ConcurrentQueue<Action>)typeof(UnityThreadDispatcher).GetField("queue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
     }
